@@ -294,8 +294,8 @@ namespace SiemensTagOku
         };
 
         /// <summary>
-        /// The offset is rounded up to the alignment and then advanced by the size. Sizes over 4
-        /// align to 4, size 2 aligns to 2, and everything else aligns to 1. Example: currentOffset
+        /// The offset is rounded up to the alignment and then advanced by the size. Sizes of 4 and
+        /// over align to 4, size 2 aligns to 2, and everything else aligns to 1. Example: currentOffset
         /// 3 with a DWord gives alignment 4, so it returns 4 and currentOffset becomes 8.
         /// </summary>
         private static int CalculateOffset(ref int currentOffset, string dataType, string memoryLayout)
@@ -306,7 +306,7 @@ namespace SiemensTagOku
             if (!TypeSizes.TryGetValue(dataType, out size))
                 size = 2; // Bilinmeyen tipler için word varsayımı
 
-            int alignment = size > 4 ? 4 : (size == 2 ? 2 : 1);
+            int alignment = size >= 4 ? 4 : (size == 2 ? 2 : 1);
             if (currentOffset % alignment != 0)
                 currentOffset += alignment - (currentOffset % alignment);
 
