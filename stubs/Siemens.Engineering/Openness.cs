@@ -50,13 +50,13 @@ namespace Siemens.Engineering
             groups = source.Elements("DeviceUserGroup").Select(g => new DeviceUserGroup(g)).ToList();
         }
 
-        public IEnumerable<Device> Devices => Open(devices);
+        public IEnumerable<Device> Devices => WhileOpen(devices);
 
-        public IEnumerable<DeviceUserGroup> DeviceGroups => Open(groups);
+        public IEnumerable<DeviceUserGroup> DeviceGroups => WhileOpen(groups);
 
         public void Close() => closed = true;
 
-        private IEnumerable<T> Open<T>(IEnumerable<T> items)
+        private IEnumerable<T> WhileOpen<T>(IEnumerable<T> items)
         {
             if (closed) throw new ObjectDisposedException(nameof(Project), "The project is closed.");
             return items;
