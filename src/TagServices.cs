@@ -69,9 +69,8 @@ namespace SiemensTagOku
         {
             // Any open project is closed first so only one project is held at a time; a failure
             // while closing is ignored so the new project can still open.
-            try { project?.Close(); } catch { }
-            // If opening throws, the exception reaches the caller, and project keeps the reference
-            // to the project that was just closed.
+            CloseProject();
+            // If opening throws, the exception reaches the caller, and no project is held.
             project = portal.Projects.Open(new FileInfo(projectPath));
         }
 
@@ -185,7 +184,7 @@ namespace SiemensTagOku
 
             try
             {
-                foreach (PlcBlock block in plc.BlockGroup.Blocks)
+                foreach (PlcBlock block in GetAllBlocks(plc.BlockGroup))
                 {
                     GlobalDB globalDb = block as GlobalDB;
                     if (globalDb == null) continue;
@@ -200,6 +199,7 @@ namespace SiemensTagOku
                         // another PLC overwrites this file; each file is parsed right after its
                         // export.
                         string xmlPath = Path.Combine(tempFolder, $"DB{dbNumber}.xml");
+                        File.Delete(xmlPath);
                         globalDb.Export(new FileInfo(xmlPath), ExportOptions.None);
                         dbTags = ParseExportedDbXml(xmlPath, deviceName, globalDb.Name, dbNumber);
                     }
@@ -227,7 +227,7 @@ namespace SiemensTagOku
         /// <summary>
         /// Export edilmiş DB XML'ini okur. Offset'ler veri tipi boyutlarından hesaplanır.
         /// LogicalAddress şu formatta gösterilir:
-        ///   Standard layout  → DB1.DBX&lt;offset&gt;
+        ///   Standard layout  → DB1.DBX&lt;offset&gt; (Bool: DB1.DBX&lt;offset&gt;.&lt;bit&gt;)
         ///   Optimized layout → DB1.%DB&lt;Int>"VarName"
         /// </summary>
         private List<TagInfo> ParseExportedDbXml(string xmlPath, string deviceName, string dbName, int dbNumber)
@@ -247,6 +247,7 @@ namespace SiemensTagOku
             string memoryLayout = doc.SelectSingleNode("//MemoryLayout")?.InnerText ?? "Standard";
 
             int currentOffset = 0;
+            int bitOffset = -1;
             foreach (XmlNode memberNode in members)
             {
                 string memberName = memberNode.Attributes?["Name"]?.Value ?? "";
@@ -255,14 +256,14 @@ namespace SiemensTagOku
 
                 // CalculateOffset returns 0 for Optimized and leaves currentOffset unchanged,
                 // because optimized members are addressed by name rather than by offset.
-                int elementOffset = CalculateOffset(ref currentOffset, dataType, memoryLayout);
+                int elementOffset = CalculateOffset(ref currentOffset, ref bitOffset, dataType, memoryLayout);
 
                 var offset = elementOffset;
                 // Example: a Standard DB 5 whose second member follows an Int gets "DB5.DBX2"; an
                 // Optimized one gets DB5.%DB<Int>"Speed".
                 string logicalAddress = memoryLayout == "Optimized"
                     ? $"DB{dbNumber}.%DB<{dataType}>\"{memberName}\""
-                    : $"DB{dbNumber}.DBX{offset}";
+                    : $"DB{dbNumber}.DBX{offset}" + (bitOffset >= 0 ? $".{bitOffset}" : "");
 
                 tags.Add(new TagInfo
                 {
@@ -290,17 +291,28 @@ namespace SiemensTagOku
             {"LWord", 8}, {"LInt", 8}, {"ULInt", 8}, {"LReal", 8},
             {"String", 256}, {"Char", 1},
             {"IEC_TIMER", 16}, {"IEC_TCONTROLLER", 20}, {"IEC_SF_B", 4},
-            {"IEC_HR_TIME", 4}, {"IEC_LTIME", 8}
+            {"IEC_HR_TIME", 4}, {"IEC_LTIME", 8},
+            {"Struct", 0} // Üyeleri kendi boyutlarıyla ayrıca sayılır
         };
 
         /// <summary>
         /// The offset is rounded up to the alignment and then advanced by the size. Sizes of 4 and
         /// over align to 4, size 2 aligns to 2, and everything else aligns to 1. Example: currentOffset
         /// 3 with a DWord gives alignment 4, so it returns 4 and currentOffset becomes 8.
+        /// A Bool takes one bit: bitOffset is the bit of the Bool just placed (-1 after any other
+        /// type), and the next Bool takes the following bit of the same byte while it has room.
         /// </summary>
-        private static int CalculateOffset(ref int currentOffset, string dataType, string memoryLayout)
+        private static int CalculateOffset(ref int currentOffset, ref int bitOffset, string dataType, string memoryLayout)
         {
             if (memoryLayout == "Optimized") return 0;
+
+            bool isBool = string.Equals(dataType, "Bool", StringComparison.OrdinalIgnoreCase);
+            if (isBool && bitOffset >= 0 && bitOffset < 7)
+            {
+                bitOffset++;
+                return currentOffset - 1;
+            }
+            bitOffset = isBool ? 0 : -1;
 
             int size;
             if (!TypeSizes.TryGetValue(dataType, out size))
@@ -366,7 +378,7 @@ namespace SiemensTagOku
                     PlcSoftware plc = sc?.Software as PlcSoftware;
                     if (plc == null) continue;
 
-                    foreach (PlcBlock block in plc.BlockGroup.Blocks)
+                    foreach (PlcBlock block in GetAllBlocks(plc.BlockGroup))
                     {
                         string blockType = GetBlockType(block);
                         if (blockType == null) continue;
@@ -476,10 +488,12 @@ namespace SiemensTagOku
                 // block.
                 if (blockInfo.BlockRef == null) continue;
 
-                // Example: FB 12 named "Motor/Ctrl" becomes "FB12_Motor_Ctrl.xml". An export error
-                // here stops the loop, and the files written before it remain.
-                string safeFileName = $"{blockInfo.BlockType}{blockInfo.Number}_{SanitizeFileName(blockInfo.Name)}.xml";
+                // Example: FB 12 named "Motor/Ctrl" on PLC_1 becomes "PLC_1_FB12_Motor_Ctrl.xml". A
+                // file left from an earlier export is replaced. An export error here stops the
+                // loop, and the files written before it remain.
+                string safeFileName = $"{SanitizeFileName(blockInfo.DeviceName)}_{blockInfo.BlockType}{blockInfo.Number}_{SanitizeFileName(blockInfo.Name)}.xml";
                 string fullPath = Path.Combine(folder, safeFileName);
+                File.Delete(fullPath);
                 blockInfo.BlockRef.Export(new FileInfo(fullPath), ExportOptions.None);
             }
         }
@@ -496,6 +510,19 @@ namespace SiemensTagOku
         }
 
         // ----- Yardımcılar -----
+
+        /// <summary>
+        /// The group's own blocks, then those of its block folders, folder by folder and in depth.
+        /// </summary>
+        private static IEnumerable<PlcBlock> GetAllBlocks(PlcBlockGroup group)
+        {
+            foreach (PlcBlock block in group.Blocks)
+                yield return block;
+            foreach (PlcBlockUserGroup subGroup in group.Groups)
+                foreach (PlcBlock block in GetAllBlocks(subGroup))
+                    yield return block;
+        }
+
         private T SafeGet<T>(Func<T> func, T defaultValue)
         {
             try { return func(); }

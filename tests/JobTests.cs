@@ -71,18 +71,22 @@ namespace SiemensTagOku.Tests
             {
                 Open(d, "btnReadTags");
 
-                Assert.Equal("5 kaynak bulundu, toplam 16 etiket", d.Field<Label>("lblSummary").Text);
+                Assert.Equal("6 kaynak bulundu, toplam 21 etiket", d.Field<Label>("lblSummary").Text);
                 Assert.Equal(new[]
                 {
                     "Varsayılan Tag Tablosu [Tablo] 5 etiket", "Analog [Tablo] 2 etiket",
-                    "Veri (DB1) [DB] 5 etiket", "Ayarlar (DB2) [DB] 2 etiket", "Hucre [Tablo] 2 etiket",
+                    "Veri (DB1) [DB] 9 etiket", "Ayarlar (DB2) [DB] 2 etiket", "Hucre [Tablo] 2 etiket",
+                    "Hucre_Veri (DB10) [DB] 1 etiket",
                 }, Texts(d.Tree.Nodes));
                 TagInfo[] Tags(int source) => d.Tree.Nodes[source].Nodes.Cast<TreeNode>().Select(n => (TagInfo)n.Tag).ToArray();
 
                 Assert.Equal(new[] { "%I0.0", "%I0.1", "%Q0.0", "%MW2", "%MW10" }, Tags(0).Select(t => t.LogicalAddress));
                 Assert.Equal("Yeşil buton; NO", Tags(0)[0].Comment);
-                Assert.Equal(new[] { "DB1.DBX0", "DB1.DBX2", "DB1.DBX4", "DB1.DBX8", "DB1.DBX12" }, Tags(2).Select(t => t.LogicalAddress));
-                Assert.Equal(new[] { "", "Retain", "", "", "" }, Tags(2).Select(t => t.Comment));
+                // Bools share a byte bit by bit, and a struct takes no room beside its members.
+                Assert.Equal(new[] { "DB1.DBX0.0", "DB1.DBX0.1", "DB1.DBX2", "DB1.DBX4", "DB1.DBX8", "DB1.DBX12", "DB1.DBX16", "DB1.DBX16.0", "DB1.DBX18" },
+                    Tags(2).Select(t => t.LogicalAddress));
+                Assert.Equal(new[] { "Hazir", "Ariza", "Adet", "Mod", "Durum", "Hiz", "Motor", "Calisiyor", "Devir" }, Tags(2).Select(t => t.Name));
+                Assert.Equal("Retain", Tags(2)[2].Comment);
                 Assert.Equal(new[] { "DB2.%DB<Int>\"Limit\"", "DB2.%DB<Time>\"Sure\"" }, Tags(3).Select(t => t.LogicalAddress));
                 Assert.Equal("PLC_2", Tags(4)[0].DeviceName);
             });
@@ -107,7 +111,7 @@ namespace SiemensTagOku.Tests
 
                 // The host outlives the failed open and reads the next project.
                 Open(d, "btnReadTags");
-                Assert.Equal("5 kaynak bulundu, toplam 16 etiket", d.Field<Label>("lblSummary").Text);
+                Assert.Equal("6 kaynak bulundu, toplam 21 etiket", d.Field<Label>("lblSummary").Text);
             });
         }
 
@@ -118,13 +122,15 @@ namespace SiemensTagOku.Tests
             {
                 Open(d, "btnReadTags", "btnReadBlocks", "btnReadBlocks");
 
-                Assert.Equal("5 grup, toplam 5 blok bulundu", d.Field<Label>("lblBlockSummary").Text);
+                Assert.Equal("5 grup, toplam 6 blok bulundu", d.Field<Label>("lblBlockSummary").Text);
                 Assert.Equal(new[]
                 {
-                    "OB Blokları [OB] 1 blok", "FB Blokları [FB] 1 blok", "FC Blokları [FC] 1 blok",
+                    "OB Blokları [OB] 1 blok", "FB Blokları [FB] 2 blok", "FC Blokları [FC] 1 blok",
                     "OB Blokları [OB] 1 blok", "FC Blokları [FC] 1 blok",
-                }, Texts(d.Tree.Nodes).Skip(5));
-                var motor = (BlockInfo)d.Tree.Nodes[6].Nodes[0].Tag;
+                }, Texts(d.Tree.Nodes).Skip(6));
+                // FB2 sits in a block folder inside another folder.
+                Assert.Equal("Bant", ((BlockInfo)d.Tree.Nodes[7].Nodes[1].Tag).Name);
+                var motor = (BlockInfo)d.Tree.Nodes[7].Nodes[0].Tag;
                 Assert.Equal(new object[] { "PLC_1", "Motor", 1, "SCL", "Motor kontrol", "Start/Stop; arıza" },
                     new object[] { motor.DeviceName, motor.Name, motor.Number, motor.ProgrammingLanguage, motor.Title, motor.Comment });
             });
@@ -153,7 +159,7 @@ namespace SiemensTagOku.Tests
                 Assert.Equal(new[] { false, true, true, true, true }, table.Nodes.Cast<TreeNode>().Select(n => n.Checked));
                 Assert.False(table.Checked);
                 Assert.True(d.Tree.Nodes[1].Checked);
-                Assert.Equal("Kaydet (15)", save.Text);
+                Assert.Equal("Kaydet (20)", save.Text);
                 Assert.True(xml.Enabled && info.Enabled);
 
                 d.Click("btnClearAll");
@@ -161,7 +167,7 @@ namespace SiemensTagOku.Tests
                 Assert.False(save.Enabled || xml.Enabled || info.Enabled);
                 d.Click("btnSelectAll");
                 Assert.All(d.Tree.Nodes.Cast<TreeNode>(), n => Assert.True(n.Checked));
-                Assert.Equal("Kaydet (16)", save.Text);
+                Assert.Equal("Kaydet (21)", save.Text);
 
                 d.Click("btnCollapseAll");
                 Assert.All(d.Tree.Nodes.Cast<TreeNode>(), n => Assert.False(n.IsExpanded));
@@ -184,26 +190,26 @@ namespace SiemensTagOku.Tests
                 d.Click("btnSaveCsv", Driver.File(csv), Driver.Press("No"));
                 d.Field<RadioButton>("rbXlsx").Checked = true;
                 d.Click("btnSaveCsv", Driver.File(xlsx), Driver.Press("No"));
-                Assert.Equal("16 etiket -> etiketler.xlsx kaydedildi.", d.Field<ToolStripStatusLabel>("lblStatus").Text);
+                Assert.Equal("21 etiket -> etiketler.xlsx kaydedildi.", d.Field<ToolStripStatusLabel>("lblStatus").Text);
             });
 
             byte[] bytes = File.ReadAllBytes(csv);
             Assert.Equal(new byte[] { 0xEF, 0xBB, 0xBF }, bytes.Take(3));
             string[] lines = File.ReadAllLines(csv, Encoding.UTF8);
-            Assert.Equal(17, lines.Length);
+            Assert.Equal(22, lines.Length);
             Assert.Equal("DeviceName;TableName;Category;TagName;DataType;LogicalAddress;Comment", lines[0]);
             Assert.Equal("PLC_1;Analog;TagTable;Sicaklik;Int;%IW64;Fırın sıcaklığı", lines[1]);
             Assert.Equal("PLC_1;Ayarlar (DB2);DB;Limit;Int;\"DB2.%DB<Int>\"\"Limit\"\"\";", lines[3]);
             Assert.Equal("PLC_1;Varsayılan Tag Tablosu;TagTable;Start_Butonu;Bool;%I0.0;\"Yeşil buton; NO\"", lines[5]);
-            Assert.StartsWith("PLC_2;Hucre;TagTable;Robot_Hazir;", lines[15]);
+            Assert.StartsWith("PLC_2;Hucre;TagTable;Robot_Hazir;", lines[19]);
 
             using (var workbook = new XLWorkbook(xlsx))
             {
                 var sheet = workbook.Worksheet("PLC Tags");
                 Assert.True(sheet.Cell(1, 1).Style.Font.Bold);
                 Assert.Equal("Sicaklik", sheet.Cell(2, 4).GetString());
-                Assert.Equal("Robot_Hazir", sheet.Cell(16, 4).GetString());
-                Assert.Equal(17, sheet.LastRowUsed().RowNumber());
+                Assert.Equal("Robot_Hazir", sheet.Cell(20, 4).GetString());
+                Assert.Equal(22, sheet.LastRowUsed().RowNumber());
             }
         }
 
@@ -217,7 +223,8 @@ namespace SiemensTagOku.Tests
                 Assert.Equal("Başarılı", d.Dialogs.Last());
             });
 
-            Assert.Equal(new[] { "FB1_Motor.xml", "FC1_Olcekle.xml", "FC5_Robot_Cagir.xml", "OB123_Hucre_Dongusu.xml", "OB1_Main.xml" },
+            // Both PLCs have an OB1 named Main; each keeps its own file.
+            Assert.Equal(new[] { "PLC_1_FB1_Motor.xml", "PLC_1_FB2_Bant.xml", "PLC_1_FC1_Olcekle.xml", "PLC_1_OB1_Main.xml", "PLC_2_FC5_Robot_Cagir.xml", "PLC_2_OB1_Main.xml" },
                 Directory.GetFiles(temp).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
         }
 
@@ -236,7 +243,7 @@ namespace SiemensTagOku.Tests
             {
                 var rows = workbook.Worksheet("PLC Blocks").RowsUsed().Skip(1)
                     .Select(r => $"{r.Cell(1).GetString()} {r.Cell(2).GetString()}{r.Cell(3).GetString()} {r.Cell(4).GetString()}");
-                Assert.Equal(new[] { "PLC_1 FB1 Motor", "PLC_1 FC1 Olcekle", "PLC_1 OB1 Main", "PLC_2 FC5 Robot/Cagir", "PLC_2 OB123 Hucre_Dongusu" }, rows);
+                Assert.Equal(new[] { "PLC_1 FB1 Motor", "PLC_1 FB2 Bant", "PLC_1 FC1 Olcekle", "PLC_1 OB1 Main", "PLC_2 FC5 Robot/Cagir", "PLC_2 OB1 Main" }, rows);
             }
         }
     }

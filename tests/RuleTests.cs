@@ -29,16 +29,22 @@ namespace SiemensTagOku.Tests
         public void CalculateOffset_AlignsStandardMembersAndLeavesOptimizedAlone()
         {
             MethodInfo calculate = typeof(TagServices).GetMethod("CalculateOffset", BindingFlags.NonPublic | BindingFlags.Static);
-            var args = new object[] { 0, null, "Standard" };
-            int Next(string type) { args[1] = type; return (int)calculate.Invoke(null, args); }
+            var args = new object[] { 0, -1, null, "Standard" };
+            int Next(string type) { args[2] = type; return (int)calculate.Invoke(null, args); }
 
             // An unknown type counts as a word; 8-byte and larger types align to 4 like 4-byte ones.
             Assert.Equal(new[] { 0, 2, 4, 8, 16, 20, 276 },
                 new[] { "Bool", "Kullanici_Tipi", "Char", "LReal", "Byte", "String", "Int" }.Select(Next));
 
-            args[2] = "Optimized";
+            // Bools in a row share a byte, bit by bit; the ninth starts the next byte.
+            args[0] = 0;
+            Assert.Equal(new[] { 0, 0, 0, 0, 0, 0, 0, 0, 1 }, Enumerable.Repeat("Bool", 9).Select(Next).ToArray());
+            Assert.Equal(0, args[1]);
+            Assert.Equal(2, Next("Int"));
+
+            args[3] = "Optimized";
             Assert.Equal(0, Next("DWord"));
-            Assert.Equal(278, args[0]);
+            Assert.Equal(4, args[0]);
         }
     }
 }

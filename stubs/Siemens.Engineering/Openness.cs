@@ -142,7 +142,7 @@ namespace Siemens.Engineering.SW
         internal PlcSoftware(XElement source)
         {
             TagTableGroup = new PlcTagTableGroup(source.Elements("PlcTagTable").Select(t => new PlcTagTable(t)));
-            BlockGroup = new PlcBlockGroup(source.Elements().Select(PlcBlock.Create).Where(b => b != null));
+            BlockGroup = new PlcBlockGroup(source);
         }
 
         public PlcTagTableGroup TagTableGroup { get; }
@@ -197,9 +197,21 @@ namespace Siemens.Engineering.SW.Blocks
 {
     public class PlcBlockGroup
     {
-        internal PlcBlockGroup(IEnumerable<PlcBlock> blocks) { Blocks = blocks.ToList(); }
+        internal PlcBlockGroup(XElement source)
+        {
+            Blocks = source.Elements().Select(PlcBlock.Create).Where(b => b != null).ToList();
+            Groups = source.Elements("PlcBlockUserGroup").Select(g => new PlcBlockUserGroup(g)).ToList();
+        }
 
         public List<PlcBlock> Blocks { get; }
+
+        public List<PlcBlockUserGroup> Groups { get; }
+    }
+
+    /// <summary>A block folder made by the user; folders can hold further folders.</summary>
+    public class PlcBlockUserGroup : PlcBlockGroup
+    {
+        internal PlcBlockUserGroup(XElement source) : base(source) { }
     }
 
     public abstract class PlcBlock
@@ -237,13 +249,16 @@ namespace Siemens.Engineering.SW.Blocks
             return block;
         }
 
+        private static readonly XNamespace ns = "urn:openness-stand-in:interface";
+
         /// <summary>
         /// Writes the block as an export document: its attributes (Name, Number, MemoryLayout, ...)
-        /// as elements in no namespace, and its members inside the interface namespace.
+        /// as elements in no namespace, and its members, with a struct's members inside it, in the
+        /// interface namespace. Like the host, it refuses to replace a file that already exists.
         /// </summary>
         public void Export(FileInfo path, ExportOptions options)
         {
-            XNamespace ns = "urn:openness-stand-in:interface";
+            if (path.Exists) throw new IOException("The file already exists: " + path.FullName);
             new XDocument(
                 new XElement("Document",
                     new XElement("SW.Blocks." + GetType().Name,
@@ -252,9 +267,12 @@ namespace Siemens.Engineering.SW.Blocks
                             new XElement("Interface",
                                 new XElement(ns + "Sections",
                                     new XElement(ns + "Section", new XAttribute("Name", "Static"),
-                                        source.Elements("Member").Select(m => new XElement(ns + "Member", m.Attributes())))))))))
+                                        source.Elements("Member").Select(ExportMember))))))))
                 .Save(path.FullName);
         }
+
+        private static XElement ExportMember(XElement member) =>
+            new XElement(ns + "Member", member.Attributes(), member.Elements("Member").Select(ExportMember));
     }
 
     public class GlobalDB : PlcBlock { }
