@@ -175,7 +175,7 @@ namespace SiemensTagOku
                         Tag = src
                     };
 
-                    // Taglari adres sirasina gore sapapla
+                    // Taglari adres sirasina gore sirala
                     var sortedTags = src.Tags
                         .OrderBy(t => AddressSortKey(t.LogicalAddress))
                         .ToList();

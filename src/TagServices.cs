@@ -258,12 +258,11 @@ namespace SiemensTagOku
                 // because optimized members are addressed by name rather than by offset.
                 int elementOffset = CalculateOffset(ref currentOffset, ref bitOffset, dataType, memoryLayout);
 
-                var offset = elementOffset;
                 // Example: a Standard DB 5 whose second member follows an Int gets "DB5.DBX2"; an
                 // Optimized one gets DB5.%DB<Int>"Speed".
                 string logicalAddress = memoryLayout == "Optimized"
                     ? $"DB{dbNumber}.%DB<{dataType}>\"{memberName}\""
-                    : $"DB{dbNumber}.DBX{offset}" + (bitOffset >= 0 ? $".{bitOffset}" : "");
+                    : $"DB{dbNumber}.DBX{elementOffset}" + (bitOffset >= 0 ? $".{bitOffset}" : "");
 
                 tags.Add(new TagInfo
                 {
